@@ -10,7 +10,7 @@ FreeSSHDService.exe /Service
 sc config FreeSSHDService start= auto
 net start FreeSSHDService'
 
-check [ "$(installutil)" = "$steps" ]
+check [ "$(KEYGEN_SECONDS=11 installutil)" = "$steps" ]
 check [ -s "$keys/DSAKey.cfg" -a -s "$keys/RSAKey.cfg" ]
 key=$(cat "$keys/DSAKey.cfg")
 check [ "$(installutil)" = "$(echo "$steps" | grep -v KeyGen)" ]

@@ -56,7 +56,7 @@ namespace FreeSSHDInstaller
             startInfo.WorkingDirectory = dir;
 
             var p = Process.Start(startInfo);
-            Thread.Sleep(10 * 1000);
+            p.WaitForExit();
         }
     }
 }
